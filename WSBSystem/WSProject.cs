@@ -19,13 +19,13 @@ namespace WSBSystem
         public WRECOG_CharSet LangFront
         {
             get { return GetLang("LangFront"); }
-            set { SetSettingValue("Project.setting", "Lang", "LangFront", value.ToString()); }
+            set { SetSettingValue(LANG_FILE, LANG_SECTION, "LangFront", value.ToString()); }
         }
 
         public WRECOG_CharSet LangBack
         {
             get { return GetLang("LangBack"); }
-            set { SetSettingValue("Project.setting", "Lang", "LangBack", value.ToString()); }
+            set { SetSettingValue(LANG_FILE, LANG_SECTION, "LangBack", value.ToString()); }
         }
 
         /// <summary>
@@ -85,12 +85,14 @@ namespace WSBSystem
         {
             string strValue;
             WRECOG_CharSet cs;
-            GetSettingValue("Project.setting", "Lang", strKey, out strValue);
+            GetSettingValue(LANG_FILE, LANG_SECTION, strKey, out strValue);
             if (Enum.TryParse(strValue, out cs))
                 return cs;
             return WSSystem.GetSystem().GetKernelSet()[0].uID;
         }
 
+        private const string LANG_FILE = "Project.setting";
+        private const string LANG_SECTION = "Lang";
         private readonly string m_strFolder;
     }
 }
