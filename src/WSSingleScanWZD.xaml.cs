@@ -609,7 +609,7 @@ namespace WSAScanWzd
             }
             else
             {
-                btnScan.IsEnabled = true;
+                CheckScanner();
             }
         }
 
@@ -911,8 +911,8 @@ namespace WSAScanWzd
                 da = new DoubleAnimation(1, 0, TimeSpan.FromMilliseconds(500));
                 da.Completed += new EventHandler(ImageFrontDispear);
                 // HoldEnd keeps the opacity at 0 until the completion handler clears the
-                // animation. That handler restores the base opacity of 1 after removing the
-                // source.
+                // animation. That handler restores the base opacity of 1 and removes the source,
+                // unless a new image was scanned into the side meanwhile.
                 da.FillBehavior = FillBehavior.HoldEnd;
 
                 imgFront.BeginAnimation(UIElement.OpacityProperty, da);
@@ -932,15 +932,17 @@ namespace WSAScanWzd
         void ImageFrontDispear(object sender, EventArgs e)
         {
             // Passing null removes the animation, so the next image loaded into this control is
-            // fully visible.
+            // fully visible. An image scanned into this side during the fade keeps its source.
             imgFront.BeginAnimation(UIElement.OpacityProperty, null);
-            imgFront.Source = null;
+            if (!IsImageExist(true))
+                imgFront.Source = null;
         }
 
         void ImageBackDispear(object sender, EventArgs e)
         {
             imgBack.BeginAnimation(UIElement.OpacityProperty, null);
-            imgBack.Source = null;
+            if (!IsImageExist(false))
+                imgBack.Source = null;
         }
         #endregion
 
