@@ -48,8 +48,7 @@ namespace WSAScanWzd
 
             WindowInteropHelper wih = new WindowInteropHelper(this);
 
-            IntPtr ipHd = wih.Handle;
-            m_hWnd = ipHd;
+            m_hWnd = wih.Handle;
             m_nRegMsg = Win32.RegisterWindowMessage("SCANMANGERX");
 
             WScan.SetSecondardCaller(m_hWnd);
@@ -1148,7 +1147,7 @@ namespace WSAScanWzd
 
         #region data area
         private bool m_bInitSuccess;
-        private IntPtr m_hWnd = (IntPtr)0;
+        private IntPtr m_hWnd = IntPtr.Zero;
         private int m_nRegMsg = 0;
         /// <summary>
         /// This is the running number for queue buttons and starts at 1.
